@@ -5,7 +5,6 @@ using System.Linq;
 using Items;
 using UI;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.Events;
 using UnityEngine.InputSystem;
 using Debug = UnityEngine.Debug;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using UnityEngine;
-using UnityEngine.UIElements;
 using Events;
 
 public class Shelf : MonoBehaviour, IReceiveEvents, IProvideItems

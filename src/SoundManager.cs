@@ -45,7 +45,7 @@ public class SoundManager : MonoBehaviour
         var gameState = GameManagement.Instance._gameLoopState;
 
         // Plays only when the state is after Started and no later than PanicMode.
-        if (gameState <= _gameState.Started || gameState > _gameState.PanicMode)
+        if (gameState <= GameLoopState.Started || gameState > GameLoopState.PanicMode)
         {
             return;
         }
