@@ -25,6 +25,7 @@ public class Scenes
     public Item melonPrefab, milkPrefab;
     public Shelf melonShelf, milkShelf;
     public EventManager events;
+    public SoundManager sounds;
     public GameObject gameplayUi, cleaner, waypoint;
     public List<InventoryManager> inventoryDisplays;
     public CinemachineTargetGroup targetGroup;
@@ -105,11 +106,11 @@ public class Scenes
         events = InScene("EventManager", 0, 0).AddComponent<EventManager>().Set("timeBeforeFirstEvent", 2f)
             .Set("timeBetweenEvents", 6f).Set("timeVariance", 1f);
 
-        var sounds = InScene("SoundManager", 0, 0);
+        var soundSources = InScene("SoundManager", 0, 0);
         var soundsList = new List<Sounds> { Sounds.CartCrash, Sounds.SolidCrash, Sounds.Checkout, Sounds.Throw };
         foreach (var sound in soundsList)
-            sounds.AddComponent<AudioSource>().clip = new AudioClip { name = sound.ToString(), length = 0.5f };
-        sounds.AddComponent<SoundManager>().Set("soundsList", soundsList);
+            soundSources.AddComponent<AudioSource>().clip = new AudioClip { name = sound.ToString(), length = 0.5f };
+        sounds = soundSources.AddComponent<SoundManager>().Set("soundsList", soundsList);
 
         var cameraGroup = InScene("Camera target group", 0, 0);
         targetGroup = cameraGroup.AddComponent<CinemachineTargetGroup>();

@@ -278,24 +278,30 @@ public class JobTests : LevelTest
     }
 
     [Fact]
-    public void SoundsPlayOnlyDuringTheRoundAndRestartTheSourceFurthestIn()
+    public void SoundsPlayOnlyDuringTheRoundOnAnIdleSourceElseTheOneFurthestIn()
     {
+        Reload(x =>
+        {
+            x.sounds.gameObject.AddComponent<AudioSource>().clip = new AudioClip { name = "SolidCrash 2", length = 0.5f };
+            x.sounds.Set("soundsList", new List<Sounds> { Sounds.CartCrash, Sounds.SolidCrash, Sounds.Checkout, Sounds.Throw, Sounds.SolidCrash });
+        });
         var player = Join();
         SoundManager.Instance.PlaySound(Sounds.SolidCrash);
         Assert.DoesNotContain("Sound:", output.ToString());
 
         StartRound(player);
         Place(player, 0, 8.2f);
-        Engine.Step();
-        Assert.Contains("Sound: SolidCrash", output.ToString());
-        var source = SoundManager.Instance.GetComponents<AudioSource>()[1];
         Engine.Step(10);
-        Assert.True(source.time > 0.1f);
+        Assert.Contains("Sound: SolidCrash", output.ToString());
         SoundManager.Instance.PlaySound(Sounds.SolidCrash);
-        Assert.True(source.isPlaying);
-        Assert.Equal(0, source.time);
+        Assert.Contains("Sound: SolidCrash 2", output.ToString());
+        Engine.Step(5);
+        SoundManager.Instance.PlaySound(Sounds.SolidCrash);
+        var sources = SoundManager.Instance.GetComponents<AudioSource>();
+        Assert.Equal(0, sources[1].time);
+        Assert.True(sources[4].time > 0.05f);
         Engine.Step(30);
-        Assert.False(source.isPlaying);
+        Assert.False(sources[1].isPlaying);
     }
 
     [Theory]
@@ -356,7 +362,9 @@ public class JobTests : LevelTest
         Engine.Step();
         Assert.Equal(new[] { true, true, false, false }, scenes.inventoryDisplays.Select(x => x.gameObject.activeInHierarchy));
 
-        var items = new LinkedList<Item>(new[] { Object.Instantiate(scenes.milkPrefab), Object.Instantiate(scenes.melonPrefab) });
+        var items = new LinkedList<Item>(new[] { Object.Instantiate(scenes.milkPrefab), Object.Instantiate(scenes.melonPrefab), Object.Instantiate(scenes.milkPrefab) });
+        scenes.inventoryDisplays[1].UpdateInventoryDisplay(items);
+        items.RemoveLast();
         scenes.inventoryDisplays[1].UpdateInventoryDisplay(items);
         var slots = scenes.inventoryDisplays[1].GetComponentsInChildren<Image>();
         Assert.Equal(new[] { true, true, false, false, false }, slots.Select(x => x.enabled));
