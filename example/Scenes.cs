@@ -54,6 +54,7 @@ public class Scenes
         return info;
     }
 
+    /// <summary>A child of the parent at a world point; with no parent, a prefab.</summary>
     private static GameObject Make(string name, float x, float y, GameObject parent = null, string tag = "Untagged")
     {
         var made = parent ? new GameObject(name) : Engine.Prefab(name);

@@ -54,8 +54,7 @@ namespace UnityEngine.InputSystem
     public enum InputActionPhase
     {
         Started,
-        Performed,
-        Canceled
+        Performed
     }
 
     public class InputAction

@@ -200,6 +200,10 @@ public class JobTests : LevelTest
         Assert.Equal(15, player.score);
         Assert.Single(player._inventory);
         Assert.Contains("Sound: Checkout", output.ToString());
+        Press(player.onCheckout);
+        Press(player.onCheckout);
+        Assert.Equal(30, player.score);
+        Assert.Empty(player._inventory);
     }
 
     [Theory]
