@@ -96,7 +96,7 @@ namespace UnityEngine
 
         private static void RunStarts()
         {
-            foreach (var behaviour in Live<Behaviour>().Where(x => x.enabled && !x.started))
+            foreach (var behaviour in Live<Behaviour>())
             {
                 if (!behaviour.enabled || behaviour.destroyed || !behaviour.gameObject.live || behaviour.started)
                     continue;
