@@ -237,9 +237,10 @@ namespace UnityEngine
             for (var i = 0; i < _routines.Count; i++)
             {
                 var routine = _routines[i];
-                if (routine.owner && routine.owner.gameObject.live && routine.wakeAt > Time.time + 1e-4f)
+                var running = routine.owner && routine.owner.gameObject.live;
+                if (running && routine.wakeAt > Time.time + 1e-4f)
                     continue;
-                if (routine.owner && routine.owner.gameObject.live && Advance(ref routine))
+                if (running && Advance(ref routine))
                 {
                     _routines[i] = routine;
                     continue;
