@@ -20,9 +20,9 @@ public class Pickup : MonoBehaviour
         pickupArea.enabled = true;
 
         var bounds = pickupArea.bounds;
-        // Extents are half-sizes but OverlapBoxAll takes full size, so the box tested is half the
-        // collider's area. Z is set large and has no effect in 2D.
-        var effectiveBounds = new Vector3(bounds.extents.x, bounds.extents.y, 100);
+        // OverlapBoxAll takes full size, so the box tested is the collider's area. Z is set large
+        // and has no effect in 2D.
+        var effectiveBounds = new Vector3(bounds.size.x, bounds.size.y, 100);
         var objs = Physics2D
             .OverlapBoxAll(bounds.center, effectiveBounds, 0).ToArray();
         // GetComponentInParent lets a hit on a child collider still find the shelf script above
@@ -48,7 +48,7 @@ public class Pickup : MonoBehaviour
         pickupArea.enabled = true;
 
         var bounds = pickupArea.bounds;
-        var effectiveBounds = new Vector3(bounds.extents.x, bounds.extents.y, 100);
+        var effectiveBounds = new Vector3(bounds.size.x, bounds.size.y, 100);
         var objs = Physics2D
             .OverlapBoxAll(bounds.center, effectiveBounds, 0).ToArray();
         // Stops at the first provider found, whether or not TakeItem returned an item. Grab()

@@ -538,9 +538,8 @@ public class Player : MonoBehaviour
         if (targetAngle != 0)
         {
             // Torque grows with the log of the angle. For example, 64 degrees gives 6 and 2
-            // degrees gives 1. Angles under 1 degree give negative values, which turn the other
-            // way.
-            targetTorque = Mathf.Log(Mathf.Abs(targetAngle), 2) * Mathf.Sign(targetAngle);
+            // degrees gives 1. Angles under 1 degree give no torque.
+            targetTorque = Mathf.Max(0, Mathf.Log(Mathf.Abs(targetAngle), 2)) * Mathf.Sign(targetAngle);
         }
 
         return targetTorque * turnSpeed * _slipMod * Time.fixedDeltaTime;

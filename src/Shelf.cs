@@ -36,7 +36,7 @@ public class Shelf : MonoBehaviour, IReceiveEvents, IProvideItems
         {
             stockLocation.gameObject.SetActive(false);
         }
-        switchItem(itemPrefab);
+        if (itemPrefab != null) switchItem(itemPrefab);
 
 
         GameManagement.Instance.RegisterShelf(this);
@@ -47,10 +47,10 @@ public class Shelf : MonoBehaviour, IReceiveEvents, IProvideItems
     public void switchItem(Item aNewItem)
     {
         // Captured before the swap so filled slots can report removal of the old item.
-        ItemInfo previousItem = itemPrefab.info;
+        ItemInfo previousItem = itemPrefab == null ? null : itemPrefab.info;
 
         itemPrefab = aNewItem;
-        signSprite.sprite = itemPrefab.info.UiDisplaySprite;
+        if (signSprite != null) signSprite.sprite = itemPrefab.info.UiDisplaySprite;
         
         foreach (var stockLocation in stockLocations)
         {
@@ -107,6 +107,10 @@ public class Shelf : MonoBehaviour, IReceiveEvents, IProvideItems
     }
     public void RenewItem()
     {
+        if (itemPrefab == null)
+        {
+            return;
+        }
         foreach (var stockLocation in stockLocations)
         {
             // Only slots that were empty report an addition, so restocking a full shelf changes no

@@ -214,6 +214,8 @@ namespace UnityEngine
 
         public static float Abs(float f) => MathF.Abs(f);
 
+        public static float Max(float a, float b) => MathF.Max(a, b);
+
         public static float Sign(float f) => f >= 0 ? 1 : -1;
 
         public static float Log(float f, float p) => (float)Math.Log(f, p);

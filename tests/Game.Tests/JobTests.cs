@@ -78,6 +78,13 @@ public class JobTests : LevelTest
         Assert.True(player.transform.up.x > 0.1f);
 
         Hold(player.OnYaw, Vector2.zero);
+        Vector2 nearlyUp = Quaternion.Euler(0, 0, 0.5f) * Vector3.up;
+        Hold(player.OnMove, nearlyUp);
+        Place(player, -6, -4);
+        Engine.Step(20);
+        Assert.Equal(0, player.rb2d.angularVelocity);
+
+        Hold(player.OnMove, new Vector2(0, 1));
         StartRound(player);
         Assert.True(player.transform.position.y > -3.5f);
 
@@ -105,10 +112,15 @@ public class JobTests : LevelTest
         Assert.Same(scenes.melon.UiDisplaySprite, slot.sprite);
         Assert.Same(scenes.melon.sharedMesh, player.GetComponentInChildren<MeshFilter>().mesh);
 
+        Place(player, scenes.milkShelf.transform.position.x, -2);
+        Press(player.OnGrab);
+        Engine.Step(40);
+        Assert.Same(scenes.milk, player._inventory.First.Value.info);
+
         Place(player, 0, -6);
         Press(player.OnGrab);
         Engine.Step(30);
-        Assert.Single(player._inventory);
+        Assert.Equal(2, player._inventory.Count);
     }
 
     [Fact]
@@ -237,6 +249,18 @@ public class JobTests : LevelTest
         }
         Assert.Same(scenes.milk.UiDisplaySprite, scenes.melonShelf.GetComponentInChildren<SpriteRenderer>().sprite);
         Assert.Equal(0, Round._itemCounts[scenes.melon]);
+        Assert.Equal(6, Round._itemCounts[scenes.milk]);
+
+        Reload(x =>
+        {
+            x.melonShelf.Set("itemPrefab", null);
+            x.milkShelf.Set("signSprite", null);
+        });
+        Assert.Equal(3, Round._itemCounts[scenes.milk]);
+        Assert.Empty(scenes.melonShelf.GetComponentsInChildren<StockLocation>());
+        scenes.melonShelf.ReceiveEvent(new EventDetails(EventType.Restock));
+        Assert.Empty(scenes.melonShelf.GetComponentsInChildren<StockLocation>());
+        scenes.melonShelf.switchItem(scenes.milkPrefab);
         Assert.Equal(6, Round._itemCounts[scenes.milk]);
     }
 
