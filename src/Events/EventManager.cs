@@ -113,15 +113,14 @@ namespace Events
             if (_totalEventChance == 0) return default(EventType);
             // The int overload of Random.Range excludes the upper bound, so the index stays within
             // the table.
-            var index = Mathf.FloorToInt(UnityEngine.Random.Range(0, _totalEventChance));
+            var index = UnityEngine.Random.Range(0, _totalEventChance);
             return _eventsByProbability[index];
         }
 
         private void SetTimerForNextEvent()
         {
             // Base 20 with variance 5 gives an interval between 15 and 25 seconds.
-            var newTime = timeBetweenEvents + UnityEngine.Random.Range(-timeVariance, timeVariance);
-            _eventTimer = newTime;
+            _eventTimer = timeBetweenEvents + UnityEngine.Random.Range(-timeVariance, timeVariance);
         }
 
         public void OnGameStart()

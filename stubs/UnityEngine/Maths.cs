@@ -223,8 +223,6 @@ namespace UnityEngine
         public static float Sin(float f) => MathF.Sin(f);
 
         public static float Min(float a, float b) => a < b ? a : b;
-
-        public static int FloorToInt(float f) => (int)MathF.Floor(f);
     }
 
     public static class Random
