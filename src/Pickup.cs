@@ -24,7 +24,7 @@ public class Pickup : MonoBehaviour
         // and has no effect in 2D.
         var effectiveBounds = new Vector3(bounds.size.x, bounds.size.y, 100);
         var objs = Physics2D
-            .OverlapBoxAll(bounds.center, effectiveBounds, 0).ToArray();
+            .OverlapBoxAll(bounds.center, effectiveBounds, 0);
         // GetComponentInParent lets a hit on a child collider still find the shelf script above
         // it.
         foreach (var obj in objs.Select(x => x.gameObject.GetComponentInParent<IProvideItems>()).Where(x => x is not null))
@@ -42,7 +42,7 @@ public class Pickup : MonoBehaviour
         pickupArea.enabled = false;
     }
     
-    public void GrabSingle(System.Action<Item, Shelf> itemCallback)
+    public void GrabSingle(Action<Item, Shelf> itemCallback)
     {
         _itemCallback = itemCallback;
         pickupArea.enabled = true;
@@ -50,7 +50,7 @@ public class Pickup : MonoBehaviour
         var bounds = pickupArea.bounds;
         var effectiveBounds = new Vector3(bounds.size.x, bounds.size.y, 100);
         var objs = Physics2D
-            .OverlapBoxAll(bounds.center, effectiveBounds, 0).ToArray();
+            .OverlapBoxAll(bounds.center, effectiveBounds, 0);
         // Stops at the first provider found, whether or not TakeItem returned an item. Grab()
         // ignores a null item.
         foreach (var obj in objs)
