@@ -334,7 +334,7 @@ public class Player : MonoBehaviour
         // Checks the arm is idle, the game has reached at least Editing, and there are fewer than
         // ItemLimit items. The limit is checked at grab time, so one grab in flight can only bring
         // the count up to ItemLimit.
-        if (armState != Player.armStates.asRest || gm._gameLoopState < GameManagement.GameLoopState.Editing || _inventory.Count >= ItemLimit)
+        if (armState != armStates.asRest || gm._gameLoopState < GameManagement.GameLoopState.Editing || _inventory.Count >= ItemLimit)
             return;
         else
         {
